@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing of its own; behaves as its base type.
+/// </summary>
+public class LineBasket : BasketSpecial {
+
+}

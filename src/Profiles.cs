@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class Profiles : MonoBehaviour
+{
+	public static string ID = string.Empty;
+}
