@@ -246,6 +246,7 @@ public class GameManager : MonoBehaviour {
 
         // Passes the perfect streak offset by 3, so it is negative until the streak reaches 4.
         _theBallComponent.SetBasketballShot(_perfectStreak - 3);
+        _myDunkShot.SetDegree(_perfectStreak - 3);
 
         // The old lower basket is destroyed before the references shift, so its handlers go with
         // it.
