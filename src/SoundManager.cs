@@ -148,7 +148,7 @@ public class SoundManager : MonoBehaviour
         else
         {
             print("is clip here? " + _musicSource.clip + " music state: " + _musicState);
-            if (_musicSource.clip && _musicState == MusicState.stopped)
+            if (_musicSource.clip && _musicState == MusicState.playing)
             {
                 ResumeMusic();
             }

@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
+using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
@@ -18,6 +20,7 @@ public abstract class GameTest : IDisposable
     protected readonly string DataDir = Directory.CreateTempSubdirectory("game-test").FullName;
     protected Commands Player;
     protected StringWriter Output = new StringWriter();
+    protected StringWriter Log = new StringWriter();
 
     static void ResetStatics(Assembly assembly)
     {
@@ -29,11 +32,18 @@ public abstract class GameTest : IDisposable
                 continue;
             foreach (var f in fields)
                 f.SetValue(null, null);
-            type.TypeInitializer?.Invoke(null, null);
+            if (type.TypeInitializer == null)
+                continue;
+            // Reflection runs a type initializer once only; a direct call runs it again.
+            var rerun = new DynamicMethod("rerun", null, Type.EmptyTypes, type.Module, true);
+            var il = rerun.GetILGenerator();
+            il.Emit(OpCodes.Call, type.TypeInitializer);
+            il.Emit(OpCodes.Ret);
+            rerun.Invoke(null, null);
         }
     }
 
-    protected void Start(string device = "device-1", string facebook = null, bool toGame = true)
+    protected void Start(string device = "device-1", string facebook = null, Action setup = null)
     {
         ResetStatics(typeof(Engine).Assembly);
         ResetStatics(typeof(GameManager).Assembly);
@@ -41,9 +51,10 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         Environment.SetEnvironmentVariable("DEVICE_ID", device);
         Environment.SetEnvironmentVariable("FACEBOOK_ID", facebook);
+        Console.SetError(Log);
+        setup?.Invoke();
         Player = new Commands(Output);
-        if (toGame)
-            Run("wait 3.5");
+        Run("wait 3.5");
     }
 
     protected string Run(params string[] lines)
@@ -58,18 +69,61 @@ public abstract class GameTest : IDisposable
 
     protected static T Find<T>(string name) => Commands.Find(name).GetComponent<T>();
 
-    protected static object Field(object target, string name)
+    static FieldInfo FieldOf(object target, string name)
     {
         for (var t = target.GetType(); t != null; t = t.BaseType)
-            if (t.GetField(name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
-                return f.GetValue(target);
+            if (t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly) is FieldInfo f)
+                return f;
         throw new MissingFieldException(name);
+    }
+
+    protected static object Field(object target, string name) => FieldOf(target, name).GetValue(target);
+
+    protected static void SetField(object target, string name, object value) => FieldOf(target, name).SetValue(target, value);
+
+    protected JsonElement Cloud => JsonDocument.Parse(File.ReadAllText(Path.Combine(DataDir, "cloud.json"))).RootElement;
+
+    /// <summary>The saved data of the cloud user with this username.</summary>
+    protected UserData CloudData(string username)
+    {
+        var id = Cloud.GetProperty("Users").EnumerateArray().First(u => u.GetProperty("Username").GetString() == username).GetProperty("Id").GetString();
+        var data = Cloud.GetProperty("Buckets").GetProperty("users/" + id + "/my_data")[0].GetProperty("Value").GetProperty("data").GetString();
+        return JsonSerializer.Deserialize<UserData>(data, new JsonSerializerOptions { IncludeFields = true });
+    }
+
+    protected int Stars => Find<StarLord>("StarLord").StarsCount;
+
+    /// <summary>Plays a round of some catches, loses, closes the ad offer and goes back to the
+    /// menu.</summary>
+    protected void PlayRound(int catches)
+    {
+        Run("click Play");
+        for (int i = 0; i < catches; i++)
+            Catch();
+        Throw();
+        Run("enter GameOver", "click WatchAdsMenu/Close", "click GameOverMenu/Menu", "wait 0.1");
     }
 
     protected static GameManager Game => Find<GameManager>("GameManager");
 
-    /// <summary>Plays from the menu and throws with a drag of the given length in pixels.</summary>
-    protected void Throw(int drag = 400) => Run("down 540 960", "move 540 " + (960 - drag), "up", "wait 0.1");
+    /// <summary>A drag down from the screen's centre and a release.</summary>
+    protected void Throw(int dx = 0) => Run("down 540 960", "move " + (540 + dx) + " 560", "up", "wait 0.1");
+
+    /// <summary>A throw caught in the upper basket, through the perfection trigger for a normal
+    /// catch, after a wall for a bounce.</summary>
+    protected void Catch(bool perfect = true, bool bounce = false)
+    {
+        Throw();
+        var upper = (Basket)Field(Game, "_secondBasket");
+        if (bounce)
+            Run("hit \"Left Wall\"");
+        if (!perfect)
+            Run("enter \"" + upper.name + "/Perfection\"");
+        Run("hit \"" + upper.name + "/Net\"", "wait 0.3");
+    }
+
+    protected void WriteFacebookAccounts() => File.WriteAllText(Path.Combine(DataDir, "facebook.json"),
+        "[{\"id\": \"1001\", \"name\": \"Ann\", \"friends\": [\"1002\"]}, {\"id\": \"1002\", \"name\": \"Bob\", \"friends\": [\"1001\"]}, {\"id\": \"1003\", \"name\": \"Cy\"}]");
 
     public void Dispose()
     {
