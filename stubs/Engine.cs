@@ -365,23 +365,16 @@ namespace UnityEngine
 
         public override string ToString() => name + " (" + GetType().Name + ")";
 
-        public static T Instantiate<T>(T original) where T : Object
-        {
-            var go = original is Component c ? c.gameObject : original as GameObject;
-            var copy = Engine.Clone(go);
-            if (copy.activeSelf)
-                Engine.Activate(copy, true);
-            if (original is Component comp)
-                return (T)(Object)copy.components[go.components.IndexOf(comp)];
-            return (T)(Object)copy;
-        }
+        public static T Instantiate<T>(T original) where T : Object => Copy(original, null);
 
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object =>
+            Copy(original, t => { t.position = position; t.rotation = rotation; });
+
+        static T Copy<T>(T original, Action<Transform> place) where T : Object
         {
             var go = original is Component c ? c.gameObject : original as GameObject;
             var copy = Engine.Clone(go);
-            copy.transform.position = position;
-            copy.transform.rotation = rotation;
+            place?.Invoke(copy.transform);
             if (copy.activeSelf)
                 Engine.Activate(copy, true);
             if (original is Component comp)
