@@ -34,6 +34,7 @@ public class AnalyticsTrackerInGame : MonoBehaviour
     int[] sprecialBasketsCounter = new int[8];
     private void Start()
     {
+        _timeStartGame = Time.time;
         GameManager.AnalyticsOnGameLost.AddListener(OnGameOverHandler);
 
         GameManager.AnalyticsOnGameBegan.AddListener(OnGameBegunHandler);

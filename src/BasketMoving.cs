@@ -17,8 +17,9 @@ public class BasketMoving : BasketSpecial
     float _distance, _speed, _time;
     Vector3 _startPosition;
 
-    void Start()
+    protected override void Start()
     {
+        base.Start();
         _startPosition = transform.position;
         _distance = _distanceRange.Value;
         _speed = _speedRange.Value;

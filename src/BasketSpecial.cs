@@ -15,7 +15,7 @@ public abstract class BasketSpecial : MonoBehaviour {
       // Created in Awake so subclass Start methods can already use _myObject.
       _myObject = Instantiate(_myObjectPrefab);
     }
-    void Start () {
+    protected virtual void Start () {
         _myObject.transform.position = transform.TransformPoint(_spawnPosition);
     }
     public void OnDestroy()

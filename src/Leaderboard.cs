@@ -112,11 +112,11 @@ public class Leaderboard : MonoBehaviour {
             // same index.
             for (int i = 0; i < users.Length; ++i) {
 
-                if (users[i].FacebookId == localUser.FacebookId) {
+                if (localUser != null && users[i].FacebookId == localUser.FacebookId) {
                     isLocalUserListed = true;
                 }
 
-                _leaderboardUsers[i].Init(users[i], users[i].FacebookId == localUser.FacebookId);
+                _leaderboardUsers[i].Init(users[i], localUser != null && users[i].FacebookId == localUser.FacebookId);
                 _leaderboardUsers[i].gameObject.SetActive(true);
             }
 
@@ -134,9 +134,9 @@ public class Leaderboard : MonoBehaviour {
                 _usersSlider.sizeDelta = new Vector2(_usersSlider.sizeDelta.x, users.Length * 200);
             }
 
-            // When the local user is already in the list the separate bottom row is hidden and the
+            // When the local user is already in the list, or has no score, the bottom row is hidden and the
             // scroll area grows by 300 to use its space.
-            if (isLocalUserListed) {
+            if (isLocalUserListed || localUser == null) {
 
                 _localUser.gameObject.SetActive(false);
 

@@ -12,10 +12,14 @@ public class loadingText : MonoBehaviour {
 	private int _maxDotsCount;
 	private int _dotsCount = 0;
 
+	private void OnEnable() {
+		StartCoroutine(Cycle());
+	}
+
 	/// <summary>
 	/// Cycles the dots once per second for as long as the object is active.
 	/// </summary>
-	private IEnumerator Start() {
+	private IEnumerator Cycle() {
 
 		while (true) {
 			string loadingText = "loading";

@@ -22,6 +22,7 @@ public class Purchaser : MonoBehaviour, IStoreListener {
     /// </summary>
     private static IStoreController m_StoreController;          // The Unity Purchasing system.
     private static IExtensionProvider m_StoreExtensionProvider; // The store-specific Purchasing subsystems.
+    private static Purchaser _live; // The Purchaser of the loaded scene; the store's answers go to it.
 
 
     private static string kRemoveAds = "com.emotion.spaceballdunk.removeads";
@@ -30,6 +31,7 @@ public class Purchaser : MonoBehaviour, IStoreListener {
     private int restoringAttemptsCount;
 
     private void Awake() {
+        _live = this;
         if (m_StoreController == null) {
             InitializePurchasing();
         }
@@ -155,6 +157,10 @@ public class Purchaser : MonoBehaviour, IStoreListener {
 
 
     public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason) {
+        if (_live != this) {
+            _live.OnPurchaseFailed(product, failureReason);
+            return;
+        }
 
         if (itemBoughtCallback != null) {
             itemBoughtCallback(false);
@@ -176,6 +182,9 @@ public class Purchaser : MonoBehaviour, IStoreListener {
     /// granting anything.
     /// </summary>
     public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e) {
+        if (_live != this) {
+            return _live.ProcessPurchase(e);
+        }
 
         _loading.CloseMenu();
 

@@ -225,10 +225,13 @@ namespace UnityEngine
         public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0, length);
     }
 
+    /// <summary>The device's screen: $SCREEN as WIDTHxHEIGHT, default 1080x1920.</summary>
     public static class Screen
     {
-        public static int width = 1080;
-        public static int height = 1920;
+        static int[] Size => (Environment.GetEnvironmentVariable("SCREEN") is string s && s != "" ? s : "1080x1920").Split('x').Select(int.Parse).ToArray();
+
+        public static int width => Size[0];
+        public static int height => Size[1];
     }
 
     public class Transform : Component
@@ -319,7 +322,7 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
-        public Vector2 anchoredPosition;
+        public Vector2 anchoredPosition { get => localPosition; set => localPosition = new Vector3(value.x, value.y, localPosition.z); }
         public Vector2 sizeDelta;
     }
 
@@ -503,11 +506,11 @@ namespace UnityEngine
         public GameObject gameObject => collider.gameObject;
     }
 
-    /// <summary>Really downloads its URL; with no network it ends with error set.</summary>
+    /// <summary>No network here: reads the URL's host and path as a file under
+    /// $GAME_DATA_DIR/www/, done on a later frame; with no such file its error is set.</summary>
     public class WWW
     {
-        static System.Net.Http.HttpClient _http = new System.Net.Http.HttpClient { Timeout = TimeSpan.FromSeconds(10) };
-        volatile bool _done;
+        bool _done;
         byte[] _bytes;
 
         public string error { get; private set; }
@@ -516,12 +519,15 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            _http.GetByteArrayAsync(url).ContinueWith(t =>
+            var uri = new Uri(url);
+            var dir = Environment.GetEnvironmentVariable("GAME_DATA_DIR");
+            var file = string.IsNullOrEmpty(dir) ? null : System.IO.Path.Combine(dir, "www", uri.Host + uri.AbsolutePath);
+            Engine.Post(() =>
             {
-                if (t.IsFaulted || t.IsCanceled)
-                    error = t.Exception?.GetBaseException().Message ?? "cancelled";
+                if (file != null && System.IO.File.Exists(file))
+                    _bytes = System.IO.File.ReadAllBytes(file);
                 else
-                    _bytes = t.Result;
+                    error = "not found: " + url;
                 _done = true;
             });
         }

@@ -51,6 +51,7 @@ public abstract class GameTest : IDisposable
         Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
         Environment.SetEnvironmentVariable("DEVICE_ID", device);
         Environment.SetEnvironmentVariable("FACEBOOK_ID", facebook);
+        Environment.SetEnvironmentVariable("SCREEN", null);
         Console.SetError(Log);
         setup?.Invoke();
         Player = new Commands(Output);

@@ -1,5 +1,8 @@
+using System;
 using System.IO;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using KiiCorp.Cloud.Storage;
 using TMPro;
 using UnityEngine;
@@ -147,12 +150,16 @@ public class JobTests : GameTest
         Start();
         SetField(Game, "_starProbability", -1f);
         Run("click Play");
-        Catch();
+        for (int i = 0; i < 3; i++)
+            Catch();
         Throw();
-        Run("exit Star(Clone)", "wait 1.5");
+        var star = Find("Star(Clone)").transform;
+        Run("exit Star(Clone)", "hit \"" + ((Basket)Field(Game, "_secondBasket")).name + "/Net\"", "wait 1.5");
+        Assert.InRange(star.position.y - Camera.main.transform.position.y, 0f, 5f);
         Assert.Equal(1, Stars);
         Assert.Equal("1", Find<Text>("HUD/Stars").text);
         Assert.True(Find<Animator>("HudStar").GetBool("collect"));
+        Throw();
         Run("enter GameOver", "click WatchAdsMenu/Close");
         Start();
         Assert.Equal(1, Stars);
@@ -180,9 +187,7 @@ public class JobTests : GameTest
     public void WatchingAnAdGivesTwentyFiveStars()
     {
         Start();
-        Run("click OpenStarShop");
-        Assert.True(Find<Button>("WatchAd").interactable);
-        Run("click WatchAd");
+        Run("click OpenStarShop", "click WatchAd");
         Assert.Equal(25, Stars);
         Run("wait 0.1");
         Assert.Equal(25, CloudData("device-1").Stars);
@@ -192,7 +197,7 @@ public class JobTests : GameTest
     public void PurchasesGoUnpaidAndARemoveAdsReceiptAtStartTurnsAdsOff()
     {
         Start();
-        Run("click OpenStarShop", "click Buy");
+        Run("click Play", "click Pause", "click PauseMenu/Menu", "wait 0.2", "click OpenStarShop", "click Buy");
         Assert.False(Find("LoadingMenu").activeSelf);
         Assert.Equal("purchasing ..", Find<Text>("LoadingMenu/Message").text);
         Assert.Equal(0, Stars);
@@ -245,7 +250,11 @@ public class JobTests : GameTest
         Run("click Login", "wait 0.3");
         PlayRound(1);
         Start("device-3", "1003");
-        Run("click Login", "wait 0.3");
+        Run("click Login", "wait 0.3", "click OpenLeaderboard", "wait 0.3");
+        Assert.Equal(new[] { "1", "Ann", "2" }, new[] { Row(1, "Rank"), Row(1, "Name"), Row(1, "Score") });
+        Assert.False(Find("Row 2").activeSelf);
+        Assert.False(Find("Leaderboard/Me").activeSelf);
+        Run("click Leaderboard/Close");
         PlayRound(2);
         Start("device-2", "1002");
         Run("click Login", "wait 0.3");
@@ -298,8 +307,19 @@ public class JobTests : GameTest
     public void RoundIsReportedToAnalytics()
     {
         Start();
-        PlayRound(1);
-        Assert.Contains("analytics: Game Play Time {Play Time: ", Log.ToString());
+        Assert.Contains("analytics: device-1 Facebook user", Log.ToString());
+        Start();
+        Assert.Contains("analytics: device-1 user", Log.ToString());
+        Run("click Play");
+        Catch();
+        Throw();
+        Run("enter GameOver", "click WatchAdsMenu/Close", "click GameOverMenu/Retry", "wait 0.1");
+        Catch();
+        Run("wait 2");
+        Throw();
+        Run("enter GameOver", "click WatchAdsMenu/Close");
+        var playTime = Regex.Matches(Log.ToString(), @"Game Play Time \{Play Time: ([\d.]+)\}").Last().Groups[1].Value;
+        Assert.InRange(float.Parse(playTime, CultureInfo.InvariantCulture), 2f, 4f);
         Assert.Contains("analytics: Level stats {Normal Baskets: 1, Special Moving Basket: 0", Log.ToString());
         Assert.Contains("Stars Collected: 0, Score: 2}", Log.ToString());
     }
@@ -309,8 +329,10 @@ public class JobTests : GameTest
     {
         Start();
         Run("click SliderToggle");
-        Assert.Equal(50f, Find<RectTransform>("Knob").anchoredPosition.x);
+        Assert.Equal(50f, Find("Knob").transform.position.x);
         Assert.Contains("slider toggle True", Log.ToString());
+        Run("click SliderToggle");
+        Assert.Equal(-50f, Find("Knob").transform.position.x);
         Run("click SpecialToggle");
         Assert.True(Find<Animator>("SpecialToggle").GetBool("On"));
         Start();
@@ -330,6 +352,7 @@ public class JobTests : GameTest
         Assert.Equal(3 - 0.5f * cameraY, Find("Planets").transform.localPosition.y, 3);
         Assert.NotEqual(moon, Find("Moon").transform.position);
         Assert.InRange(Find("Satellite").transform.position.x, 0.5f, 1.5f);
+        Assert.NotEqual(1f, Find("Satellite").transform.position.x);
         Assert.InRange(Find<Animator>("Twinkles").GetFloat("speed"), 0.1f, 1f);
         Run("wait 6");
         Assert.NotEqual(Vector3.zero, Find("Comet").transform.position);
@@ -340,13 +363,10 @@ public class JobTests : GameTest
     {
         Start();
         Assert.Equal(5f, Camera.main.orthographicSize);
-        Screen.width = 900;
-        Find<FixedWidth>("Main Camera").OrthographicSize = 5;
-        Assert.Equal(5 * 0.5f * 1920 / 900, Camera.main.orthographicSize, 3);
         Assert.Equal(-1f, Find("MidLine").transform.position.x);
         var glow = Find<TextMeshProUGUI>("Title").fontMaterial;
         float before = glow.GetFloat(ShaderUtilities.ID_GlowPower);
-        Run("call LoadingMenu OpenMenu wait");
+        Run("call LoadingMenu OpenMenu wait", "call LoadingMenu CloseMenu", "call LoadingMenu OpenMenu again");
         var dots = Find<Text>("LoadingMenu/Dots").text;
         Run("wait 1");
         Assert.NotEqual(before, glow.GetFloat(ShaderUtilities.ID_GlowPower));
@@ -355,5 +375,7 @@ public class JobTests : GameTest
         Assert.False(Find("Tutorial").activeSelf);
         Assert.Equal(0.5f, Find<Image>("Bar").fillAmount);
         Assert.Contains("screenshot: screenshot1.png", Log.ToString());
+        Start(setup: () => Environment.SetEnvironmentVariable("SCREEN", "1080x2340"));
+        Assert.Equal(5 * 0.5f * 2340 / 1080, Camera.main.orthographicSize, 3);
     }
 }

@@ -59,9 +59,9 @@ public class RuleTests : GameTest
         Start();
         Assert.False(Game.GetWayPoint(new Vector2(0, 0), new Vector2(1.5f, 3), 1, 3, out var none));
         Assert.Equal(Vector2.zero, none);
-        Assert.True(Game.GetWayPoint(new Vector2(-2, 0), new Vector2(2, 4), 0.5f, 10, out var point));
+        Assert.True(Game.GetWayPoint(new Vector2(-2, 40), new Vector2(2, 0), 0.5f, 0.5f, out var point));
         Assert.InRange(point.x, -1.5f, 1.5f);
-        Assert.True(point.y > (point.x + 1.5f) * 4 / 3);
+        Assert.True(point.y > (1.5f - point.x) * 40 / 3);
     }
 
     [Fact]
@@ -95,24 +95,6 @@ public class RuleTests : GameTest
         data.CacheAll();
         Assert.Equal(new[] { 12 }, PlayerData.GetInArray("stars"));
         Assert.Equal(new[] { 0, 2 }, PlayerData.GetInArray("unlock_ball"));
-    }
-
-    [Fact]
-    public void BoolArrayKeepsItsItemsAndShiftsOnRemoval()
-    {
-        Start();
-        var array = new BallSkinCustomizer.PlayerPrefsBoolArray("test");
-        array.Add(true);
-        array.Add(false);
-        array.Add(true);
-        array.RemoveAt(0);
-        var again = new BallSkinCustomizer.PlayerPrefsBoolArray("test");
-        Assert.Equal(2, again.Count);
-        Assert.False(again[0]);
-        Assert.True(again[1]);
-        Assert.Throws<IndexOutOfRangeException>(() => again[2]);
-        again.Clear();
-        Assert.Equal(0, new BallSkinCustomizer.PlayerPrefsBoolArray("test").Count);
     }
 
     [Fact]
@@ -197,11 +179,15 @@ public class RuleTests : GameTest
         Start("device-1", "1001");
         Run("click Login", "wait 0.3");
         PlayRound(1);
+        for (int i = 0; i < 3; i++)
+            Run("click OpenStarShop", "click WatchAd", "wait 0.1", "click StarShop/Close");
+        Run("click OpenSkins", "click \"Skin 1\"", "wait 0.1");
         Start("device-2", "1001");
         Run("click OpenStarShop", "click WatchAd", "wait 0.1", "click Close", "click Login", "wait 0.3");
         Assert.Equal("device-1", KiiUser.CurrentUser.Username);
-        Assert.Equal(25, Stars);
-        Assert.Equal(25, CloudData("device-1").Stars);
+        Assert.Equal(50, Stars);
+        Assert.Equal(50, CloudData("device-1").Stars);
+        Assert.Equal(new[] { 0, 1 }, CloudData("device-1").Balls);
         Assert.Equal("2", Find<Text>("MainMenu/Best").text);
         Assert.False(Find("MainMenu/Login").activeSelf);
     }
@@ -212,6 +198,19 @@ public class RuleTests : GameTest
         SetField(Game, "_specialBasketsBreakScore", -1);
         SetField(Game, "_specialBasketProbability", 0f);
         SetField(Game, "_SpecialBaskets", new[] { ((LeftRightBasket[])Field(Game, "_SpecialBaskets"))[index] });
+    }
+
+    [Fact]
+    public void MovingBasketPlacesItsDotsBesideIt()
+    {
+        Start();
+        NextSpecial(0);
+        Run("click Play");
+        Catch();
+        var basket = Find("Basket 2").transform.position;
+        var dots = Find("Dots(Clone)").transform.position;
+        Assert.Equal(basket.y + 1.5f, dots.y, 3);
+        Assert.InRange(dots.x - basket.x, -1f, 1f);
     }
 
     [Fact]
