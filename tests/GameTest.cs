@@ -45,6 +45,7 @@ public abstract class GameTest : IDisposable
 
     protected void Start(string device = "device-1", string facebook = null, Action setup = null)
     {
+        Assert.Empty(Engine.Errors);
         ResetStatics(typeof(Engine).Assembly);
         ResetStatics(typeof(GameManager).Assembly);
         UnityEngine.Random.InitState(1);
