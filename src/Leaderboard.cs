@@ -134,8 +134,8 @@ public class Leaderboard : MonoBehaviour {
                 _usersSlider.sizeDelta = new Vector2(_usersSlider.sizeDelta.x, users.Length * 200);
             }
 
-            // When the local user is already in the list, or has no score, the bottom row is hidden and the
-            // scroll area grows by 300 to use its space.
+            // When the local user is already in the list, or has no score, the separate bottom row is
+            // hidden and the scroll area grows by 300 to use its space.
             if (isLocalUserListed || localUser == null) {
 
                 _localUser.gameObject.SetActive(false);
