@@ -97,15 +97,18 @@ public static class AdsManager
     }
 
     /// <summary>
-    /// Runs and clears the skipped callback whenever the Google rewarded video closes.
+    /// Runs and clears the skipped callback when the Google rewarded video closes without a reward,
+    /// drops the completed one and loads the next video.
     /// </summary>
     private static void RewardBasedVideo_OnAdClosed(object sender, EventArgs e)
     {
+        _onVideoCompletedAction = null;
         if (_onVideoSkippedAction != null)
         {
             _onVideoSkippedAction();
             _onVideoSkippedAction = null;
         }
+        RequestRewardBasedVideo();
     }
 
     private static void RewardBasedVideo_OnAdRewarded(object sender, Reward e)
@@ -115,6 +118,7 @@ public static class AdsManager
             _onVideoCompletedAction();
             _onVideoCompletedAction = null;
         }
+        _onVideoSkippedAction = null;
     }
 
     /// <summary>
@@ -232,8 +236,8 @@ public static class AdsManager
 
 
     /// <summary>
-    /// Failed runs no callback, so the stored actions stay set until a later show overwrites or
-    /// runs them.
+    /// Failed drops the completed callback and runs the skipped one, so the caller goes on as after
+    /// a skip.
     /// </summary>
     private static void HandleShowResult( ShowResult result)
     {
@@ -241,6 +245,12 @@ public static class AdsManager
         {
             case ShowResult.Failed:
                 {
+                    _onVideoCompletedAction = null;
+                    if (_onVideoSkippedAction != null)
+                    {
+                        _onVideoSkippedAction();
+                        _onVideoSkippedAction = null;
+                    }
                     break;
                 }
             case ShowResult.Skipped:

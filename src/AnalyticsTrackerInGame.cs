@@ -164,5 +164,19 @@ public class AnalyticsTrackerInGame : MonoBehaviour
     {
         // Flushes queued events so they are not held back when this object is destroyed.
         Analytics.FlushEvents();
+        GameManager.AnalyticsOnGameLost.RemoveListener(OnGameOverHandler);
+
+        GameManager.AnalyticsOnGameBegan.RemoveListener(OnGameBegunHandler);
+        GameManager.AnalyticsOnGamePaused.RemoveListener(OnGamePausedHandler);
+        GameManager.AnalyticsOnGameUnPaused.RemoveListener(OnGameResumedHandler);
+        GameManager.AnalyticsOnContinueGame.RemoveListener(OnContinueGameHandler);
+        GameManager.AnalyticsOnShare.RemoveListener(OnShareHandler);
+        GameManager.AnalyticsOnSpecialBasketSpawned.RemoveListener(OnBasketSpawnCounter);
+        StarLord.AnalyticsOnStarsCollected.RemoveListener(OnStarsCollected);
+        StarLord.AnalyticsOnStarsPurchased.RemoveListener(OnStarsPurchased);
+        AdsManager.AnalyticsOnAdsRemovedPurchased.RemoveListener(OnRemoveAdsPurchased);
+        BallSkinCustomizer.AnalyticsOnSkinUnlocked.RemoveListener(OnSkinUnlockedHandler);
+        KiiManager.AnalyticsOnFacebookRegisterCheck.RemoveListener(OnFasebookUserRegistered);
+        KiiManager.AnalyticsOnLoginWithoutFacebook.RemoveListener(OnUndefinedUserRegistered);
     }
 }

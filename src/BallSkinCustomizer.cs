@@ -73,6 +73,11 @@ public class BallSkinCustomizer : MonoBehaviour
         KiiManager.OnNewData.AddListener(OnNewDataHandler);
     }
 
+    private void OnDestroy()
+    {
+        KiiManager.OnNewData.RemoveListener(OnNewDataHandler);
+    }
+
     private void OnNewDataHandler()
     {
         var ballList = KiiManager.Instance.MyUserData.Balls;
@@ -83,6 +88,11 @@ public class BallSkinCustomizer : MonoBehaviour
         }
         else
         {
+            // Skins added since the flags were stored get a flag too.
+            while (_isSkinUnlocked.Count < _skins.Length)
+            {
+                _isSkinUnlocked.Add(false);
+            }
             for (int i = 0; i < _skins.Length; i++)
             {
                 // Skin 0 is always unlocked whatever the cloud list says.

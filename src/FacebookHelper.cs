@@ -108,5 +108,6 @@ public class FacebookHelper : MonoBehaviour {
                 callback(textFb2);
             }
         }
+        www.Dispose();
     }
 }

@@ -36,6 +36,9 @@ public class FixedWidth : MonoBehaviour {
     }
 
     void OnDrawGizmos() {
+        if (!camera) {
+            return;
+        }
         if (camera.aspect <= defaultAspect) {
             if (camera) {
                 camera.orthographicSize = (orthographicSize * defaultAspect) / camera.aspect;

@@ -150,7 +150,7 @@ public class GameManager : MonoBehaviour {
 
         // Keeps the larger of the local and cloud high scores: uploads the local one when higher,
         // otherwise adopts the cloud one.
-        if (KiiManager.Instance.IsFacebook) {
+        if (KiiManager.Instance && KiiManager.Instance.IsFacebook) {
             KiiManager.Instance.GetHighScore((int highScore) => {
                 if (HighScore > highScore) {
                     KiiManager.Instance.PostScore((uint)HighScore, (bool a) => { });
@@ -209,9 +209,8 @@ public class GameManager : MonoBehaviour {
         // The new basket goes left when the current upper one sits right of centre.
         bool left = _secondBasket.transform.position.x > 0;
         if (_score > _specialBasketsBreakScore) {
-            // Probability in percent; a special basket spawns when the roll is at least this
-            // value.
-            specialBasket = Random.Range(0, 100) >= _specialBasketProbability;
+            // Probability in percent; a special basket spawns when the roll is below this value.
+            specialBasket = Random.Range(0, 100) < _specialBasketProbability;
         }
 
         int index = -1;
@@ -261,8 +260,8 @@ public class GameManager : MonoBehaviour {
         _secondBasket.OnBallThrown += OnBallThrownHandler;
         _secondBasket.OnBasketActivated += OnBasketActivatedHandler;
 
-        // Stars spawn only on normal baskets; the roll must be above _starProbability.
-        bool starSpawn = !specialBasket && Random.Range(0, 100) > _starProbability;
+        // Stars spawn only on normal baskets; the roll must be below _starProbability.
+        bool starSpawn = !specialBasket && Random.Range(0, 100) < _starProbability;
         if (starSpawn) {
             _secondBasket.OnDestroyBasket += _myStarLord.CreateStar(_secondBasket.transform.position + _secondBasket.transform.up * 0.5f);
         }
@@ -538,9 +537,9 @@ public class GameManager : MonoBehaviour {
 
         do {
             point.x = UnityEngine.Random.Range(xMin, xMax);
-            // y is drawn from a band based on half the height difference plus margin, up to yLimit
-            // higher.
-            point.y = UnityEngine.Random.Range((yMax - yMin) / 2 + margin, (yMax - yMin) / 2 + yLimit + margin);
+            // y is drawn from a band that starts margin above the points' mid height and ends half
+            // the height difference plus margin above yLimit.
+            point.y = UnityEngine.Random.Range(yMin + (yMax - yMin) / 2 + margin, (yMax - yMin) / 2 + yLimit + margin);
             ++count;
 
             pointVariable = point;

@@ -19,9 +19,9 @@ public class GlowAnimator : MonoBehaviour
     {
         if (_animating)
         {
-            // Sin runs from -1 to 1, so glow swings from Min-(Max-Min) up to Max, e.g. Min 0.2,
-            // Max 0.6 gives -0.2 to 0.6.
-            float glow = _glow.Min + (_glow.Max - _glow.Min) * Mathf.Sin(t * _glowSpeed);
+            // (1 - Cos) / 2 runs from 0 to 1 and back, so glow swings between Min and Max, e.g. Min
+            // 0.2, Max 0.6 gives 0.2 to 0.6.
+            float glow = _glow.Min + (_glow.Max - _glow.Min) * (1 - Mathf.Cos(t * _glowSpeed)) / 2;
             print(glow);
             _text.fontMaterial.SetFloat(ShaderUtilities.ID_GlowPower, glow);
             t += Time.deltaTime;

@@ -147,7 +147,7 @@ public class KiiManager : MonoBehaviour
 
   void OnFacebookLoggedIn(ILoginResult result)
   {
-    if (result == null || string.IsNullOrEmpty(result.Error))
+    if (result != null && string.IsNullOrEmpty(result.Error) && !result.Cancelled)
     {
       LinkFacebook();
 
@@ -328,6 +328,7 @@ public class KiiManager : MonoBehaviour
     {
       if (callback != null)
         callback(null);
+      return;
     }
 
     // query to get the score
@@ -397,6 +398,7 @@ public class KiiManager : MonoBehaviour
     {
       if (callback != null)
         callback(0);
+      return;
     }
 
     // query to get the score
@@ -595,8 +597,13 @@ public class KiiManager : MonoBehaviour
 
           if (OnInitializationFinished != null)
           {
-            OnInitializationFinished(true);
+            OnInitializationFinished(false);
             OnInitializationFinished = null;
+          }
+          if (OnLinkFacebookFinished != null)
+          {
+            OnLinkFacebookFinished(true);
+            OnLinkFacebookFinished = null;
           }
         }
         else if (result.Count < 1)
@@ -817,7 +824,7 @@ public class KiiManager : MonoBehaviour
   {
     if (OnInitializationFinished != null)
     {
-      OnInitializationFinished(false);
+      OnInitializationFinished(e == null);
       OnInitializationFinished = null;
     }
   }

@@ -160,7 +160,10 @@ public class Leaderboard : MonoBehaviour {
 
 	public void Refresh(bool friends) {
         _isFriends = friends;
-        InitLeaderboard();
+        // Before both boards have arrived, the second reply draws the chosen one.
+        if (_isGlobalLeaderboradLoaded && _isFriendsLeaderboardLoaded) {
+            InitLeaderboard();
+        }
     }
 
     private void InitLeaderboard() {

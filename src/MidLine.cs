@@ -5,6 +5,6 @@ public class MidLine : MonoBehaviour {
     /// Mirrors the object across x = 0 when it wakes.
     /// </summary>
     private void Awake() {
-        transform.position = new Vector3(-transform.position.x, transform.position.y);
+        transform.position = new Vector3(-transform.position.x, transform.position.y, transform.position.z);
     }
 }

@@ -60,7 +60,7 @@ public class Star : MonoBehaviour
         //vertical direction
         var movementDirVer = movementDirHoriz;
         movementDirHoriz = movementDirHoriz.normalized;
-        float temp = movementDirVer.x;
+        float temp = movementDirHoriz.x;
         movementDirVer.x = -movementDirHoriz.y;
         movementDirVer.y = temp;
 

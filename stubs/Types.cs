@@ -508,7 +508,7 @@ namespace UnityEngine
 
     /// <summary>No network here: reads the URL's host and path as a file under
     /// $GAME_DATA_DIR/www/, done on a later frame; with no such file its error is set.</summary>
-    public class WWW
+    public class WWW : IDisposable
     {
         bool _done;
         byte[] _bytes;
@@ -531,6 +531,8 @@ namespace UnityEngine
                 _done = true;
             });
         }
+
+        public void Dispose() => _bytes = null;
 
         /// <summary>Takes the image's size from its PNG header.</summary>
         public void LoadImageIntoTexture(Texture2D texture)

@@ -148,10 +148,11 @@ public class JobTests : GameTest
     public void StarPassedThroughFliesToTheHudAndCounts()
     {
         Start();
-        SetField(Game, "_starProbability", -1f);
+        SetField(Game, "_starProbability", 100f);
         Run("click Play");
         for (int i = 0; i < 3; i++)
             Catch();
+        Assert.NotNull(((Basket)Field(Game, "_secondBasket")).OnDestroyBasket);
         Throw();
         var star = Find("Star(Clone)").transform;
         Run("exit Star(Clone)", "hit \"" + ((Basket)Field(Game, "_secondBasket")).name + "/Net\"", "wait 1.5");
@@ -181,6 +182,10 @@ public class JobTests : GameTest
         Assert.Equal("ball 1", Find<SpriteRenderer>("Ball").sprite.name);
         Run("click OpenSkins", "click \"Skin 0\"");
         Assert.Equal("ball 0", Find<SpriteRenderer>("Ball").sprite.name);
+        PlayerData.SetInt("is_unlocked_arraycount_bool", 2);
+        Start();
+        Assert.True(Find("Skin 1/Ball").activeSelf);
+        Assert.False(Find("Skin 2/Ball").activeSelf);
     }
 
     [Fact]

@@ -61,6 +61,8 @@ public class RuleTests : GameTest
         Assert.True(Game.GetWayPoint(new Vector2(-2, 40), new Vector2(2, 0), 0.5f, 0.5f, out var point));
         Assert.InRange(point.x, -1.5f, 1.5f);
         Assert.True(point.y > (1.5f - point.x) * 40 / 3);
+        Assert.True(Game.GetWayPoint(new Vector2(-2, 300), new Vector2(2, 302), 1, 301, out point));
+        Assert.InRange(point.y, 301 + point.x, 303);
     }
 
     [Fact]
@@ -159,6 +161,11 @@ public class RuleTests : GameTest
         Run("click OpenLeaderboard");
         Assert.True(Find("LoginMessage").activeSelf);
         Assert.False(Find("UI/Leaderboard").activeSelf);
+        int calls = 0;
+        KiiManager.Instance.GetLeaderboard((users, me) => calls++);
+        KiiManager.Instance.GetHighScore(score => calls++);
+        Run("wait 0.1");
+        Assert.Equal(2, calls);
     }
 
     [Fact]
@@ -195,7 +202,7 @@ public class RuleTests : GameTest
     void NextSpecial(int index)
     {
         SetField(Game, "_specialBasketsBreakScore", -1);
-        SetField(Game, "_specialBasketProbability", 0f);
+        SetField(Game, "_specialBasketProbability", 100f);
         SetField(Game, "_SpecialBaskets", new[] { ((LeftRightBasket[])Field(Game, "_SpecialBaskets"))[index] });
     }
 

@@ -48,8 +48,8 @@ public class ElipseMove : MonoBehaviour {
     /// </summary>
     private void OnDrawGizmos() {
 
-        x = _center.transform.position.x;
-        y = _center.transform.position.y;
+        float x = _center.transform.position.x;
+        float y = _center.transform.position.y;
 
 
         Vector2 dir = Vector2.zero;
