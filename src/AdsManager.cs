@@ -246,12 +246,7 @@ public static class AdsManager
             case ShowResult.Failed:
                 {
                     _onVideoCompletedAction = null;
-                    if (_onVideoSkippedAction != null)
-                    {
-                        _onVideoSkippedAction();
-                        _onVideoSkippedAction = null;
-                    }
-                    break;
+                    goto case ShowResult.Skipped;
                 }
             case ShowResult.Skipped:
                 { 

@@ -40,9 +40,7 @@ public class FixedWidth : MonoBehaviour {
             return;
         }
         if (camera.aspect <= defaultAspect) {
-            if (camera) {
-                camera.orthographicSize = (orthographicSize * defaultAspect) / camera.aspect;
-            }
+            camera.orthographicSize = (orthographicSize * defaultAspect) / camera.aspect;
         }
         else {
             camera.orthographicSize = orthographicSize;
