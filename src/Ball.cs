@@ -37,20 +37,20 @@ public class Ball : MonoBehaviour
     }
     private void OnCollisionEnter2D(Collision2D collision)
     {
-        if (collision.gameObject.CompareTag("Wall") || collision.gameObject.CompareTag("ExtraWall"))
+        if (collision.gameObject.CompareTag(TagsManager.Wall) || collision.gameObject.CompareTag(TagsManager.ExtraWall))
             IsBouncy = true;
     }
 
     private void OnTriggerEnter2D(Collider2D other)
     {
-        if (other.CompareTag("Laser"))
+        if (other.CompareTag(TagsManager.Laser))
         {
             _isDissolved = true;
             Dissolve(other.GetComponent<LaserColor>().Value);
         }
-        else if (other.CompareTag("GameOver"))
+        else if (other.CompareTag(TagsManager.GameOver))
             OnGameOver();
-        else if (other.CompareTag("Alien"))
+        else if (other.CompareTag(TagsManager.AlienSpaceship))
             GetGrapped(other.gameObject.GetComponent<AlienSpaceship>());
     }
 

@@ -310,9 +310,9 @@ public class Basket : MonoBehaviour
         if (!_anim)
             _anim = GetComponent<Animator>();
         if (perfect)
-            _anim.SetTrigger("throwBallPerfect");
+            _anim.SetTrigger(AnimationManager.CatchPerfect);
         else
-            _anim.SetTrigger("throwBallSmall");
+            _anim.SetTrigger(AnimationManager.CatchSmall);
 
 
     }

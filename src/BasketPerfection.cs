@@ -10,7 +10,7 @@ public class BasketPerfection : MonoBehaviour
     /// </summary>
     private void OnTriggerEnter2D(Collider2D collision)
     {
-        if (collision.CompareTag("Ball"))
+        if (collision.CompareTag(TagsManager.Ball))
         {
             _myBasket.SetNotPerfect();
         }

@@ -10,9 +10,9 @@ public class Circle : MonoBehaviour
 
     private void OnCollisionEnter2D(Collision2D collision)
     {
-        if (collision.gameObject.CompareTag("Ball"))
+        if (collision.gameObject.CompareTag(TagsManager.Ball))
         {
-            _anim.SetTrigger("hit");
+            _anim.SetTrigger(AnimationManager.TriggerBallHitCircle);
         }
     }
 }

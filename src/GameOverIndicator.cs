@@ -9,7 +9,7 @@ public class GameOverIndicator : MonoBehaviour {
     public UnityAction OnGameOver;
 
     void OnTriggerExit2D(Collider2D collision) {
-        if (collision.gameObject.tag == "Ball") {
+        if (collision.gameObject.tag == TagsManager.Ball) {
             if (OnGameOver != null) {
                 OnGameOver();
             }

@@ -12,7 +12,7 @@ public class Net : MonoBehaviour {
 
         // Ignores further hits once the basket is active.
         if (!_myBasket.IsActive) {
-            if (collision.gameObject.CompareTag("Ball")) {
+            if (collision.gameObject.CompareTag(TagsManager.Ball)) {
 
                 _myBasket.ActivateBasket(true);
             }

@@ -7,7 +7,7 @@ public class OuterCollider : MonoBehaviour {
 	/// </summary>
 	private void OnCollisionEnter2D (Collision2D collision) {
 		
-		if (!collision.gameObject.CompareTag ("Ball")) {
+		if (!collision.gameObject.CompareTag (TagsManager.Ball)) {
 			return;
 		}
 		
