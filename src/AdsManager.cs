@@ -29,11 +29,11 @@ public static class AdsManager
     {
         get
         {
-            return PlayerData.GetBool("isRemoveAdsPurchased");
+            return PlayerData.GetBool(PlayerPrefsKeys.IsRemoveAdsPurchased);
         }
         private set
         {
-            PlayerData.SetBool("isRemoveAdsPurchased", value);
+            PlayerData.SetBool(PlayerPrefsKeys.IsRemoveAdsPurchased, value);
         }
     }
 

@@ -58,16 +58,16 @@ public class BallSkinCustomizer : MonoBehaviour
         set
         {
             _currentSkin = value;
-            PlayerData.SetInt("current_skin", _currentSkin);
+            PlayerData.SetInt(PlayerPrefsKeys.CurrentSkinNum, _currentSkin);
         }
     }
     private void Awake()
     {
-        _currentSkin = PlayerData.GetInt("current_skin");
+        _currentSkin = PlayerData.GetInt(PlayerPrefsKeys.CurrentSkinNum);
         // The saved index must lie within _skins. On a first run it reads as 0.
         _skins[_currentSkin].Select();
         CustomizeBall();
-        _isSkinUnlocked = new PlayerPrefsBoolArray("is_unlocked_array");
+        _isSkinUnlocked = new PlayerPrefsBoolArray(PlayerPrefsKeys.IsUnlockedSkinArray);
         // Kii user data overrides local unlock flags whenever it arrives.
         OnNewDataHandler();
         KiiManager.OnNewData.AddListener(OnNewDataHandler);
@@ -112,7 +112,7 @@ public class BallSkinCustomizer : MonoBehaviour
     /// </summary>
     public static List<int> GetCurrentUnlockedBalls()
     {
-        PlayerPrefsBoolArray _isSkinUnlocked = new PlayerPrefsBoolArray("is_unlocked_array");
+        PlayerPrefsBoolArray _isSkinUnlocked = new PlayerPrefsBoolArray(PlayerPrefsKeys.IsUnlockedSkinArray);
         var myList = new List<int>();
         for (int i = 0; i < _isSkinUnlocked.Count; i++)
         {

@@ -104,10 +104,10 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     private int HighScore {
         get {
-            return ObscuredPrefs.GetInt("highscore");
+            return ObscuredPrefs.GetInt(PlayerPrefsKeys.Highscore);
         }
         set {
-            ObscuredPrefs.SetInt("highscore", value);
+            ObscuredPrefs.SetInt(PlayerPrefsKeys.Highscore, value);
             SetupTexts(value);
         }
     }
@@ -121,10 +121,10 @@ public class GameManager : MonoBehaviour {
     /// </summary>
     private bool IsRetry {
         get {
-            return PlayerData.GetInt("retry") > 0;
+            return PlayerData.GetInt(PlayerPrefsKeys.IsRetry) > 0;
         }
         set {
-            PlayerData.SetInt("retry", value ? 1 : 0);
+            PlayerData.SetInt(PlayerPrefsKeys.IsRetry, value ? 1 : 0);
         }
     }
 

@@ -258,7 +258,7 @@ public class KiiManager : MonoBehaviour
 
     for (int i = 0; i < result.Count; i++)
     {
-      users[i] = new User((uint)(i + 1), (uint)result[i].GetInt("score"), result[i][facebookIdKey].ToString());
+      users[i] = new User((uint)(i + 1), (uint)result[i].GetInt(highScoreKey), result[i][facebookIdKey].ToString());
     }
 
     callback(users);

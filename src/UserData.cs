@@ -24,7 +24,7 @@ public class UserData
 		{
 			// Stores only the difference, e.g. 12 stars cached at 10 records +2, so summed deltas
 			// rebuild the total.
-			PlayerData.AddInt("stars", currentStars - Stars);
+			PlayerData.AddInt(PlayerPrefsKeys.StarsOperation, currentStars - Stars);
 		}
 		for (int i = 0; i < currentBalls.Count; ++i)
 		{
@@ -32,7 +32,7 @@ public class UserData
 			// duplicates.
 			if (!Balls.Contains(currentBalls[i]))
 			{
-				PlayerData.AddInt("unlock_ball", currentBalls[i]);
+				PlayerData.AddInt(PlayerPrefsKeys.BallUnlockOperation, currentBalls[i]);
 			}
 		}
 		// The snapshot moves forward so the next call records only later changes.
@@ -44,8 +44,8 @@ public class UserData
 
 	public void DeleteCache()
 	{
-		PlayerData.DeleteArray("stars");
-		PlayerData.DeleteArray("unlock_ball");
+		PlayerData.DeleteArray(PlayerPrefsKeys.StarsOperation);
+		PlayerData.DeleteArray(PlayerPrefsKeys.BallUnlockOperation);
 	}
 
 	/// <summary>
@@ -53,8 +53,8 @@ public class UserData
 	/// </summary>
 	public bool UpdateFromCache()
 	{
-		int[] cachedStars = PlayerData.GetInArray("stars");
-		int[] cachedSkins = PlayerData.GetInArray("unlock_ball");
+		int[] cachedStars = PlayerData.GetInArray(PlayerPrefsKeys.StarsOperation);
+		int[] cachedSkins = PlayerData.GetInArray(PlayerPrefsKeys.BallUnlockOperation);
 		for (int i = 0; i < cachedStars.Length; ++i)
 		{
 			Stars += cachedStars[i];
@@ -75,10 +75,10 @@ public class UserData
 	{
 		int currentStars = StarLord.StarsCountLocal;
 		List<int> currentBalls = BallSkinCustomizer.GetCurrentUnlockedBalls();
-		PlayerData.AddInt("stars", currentStars);
+		PlayerData.AddInt(PlayerPrefsKeys.StarsOperation, currentStars);
 		for (int i = 0; i < currentBalls.Count; ++i)
 		{
-			PlayerData.AddInt("unlock_ball", currentBalls[i]);
+			PlayerData.AddInt(PlayerPrefsKeys.BallUnlockOperation, currentBalls[i]);
 		}
 		Stars = currentStars;
 		Balls = currentBalls;
@@ -89,8 +89,8 @@ public class UserData
 	void PrintCache()
 	{
 		string result = string.Empty;
-		int[] cachedStars = PlayerData.GetInArray("stars");
-		int[] cachedSkins = PlayerData.GetInArray("unlock_ball");
+		int[] cachedStars = PlayerData.GetInArray(PlayerPrefsKeys.StarsOperation);
+		int[] cachedSkins = PlayerData.GetInArray(PlayerPrefsKeys.BallUnlockOperation);
 		result = "stars: ";
 		for (int i = 0; i < cachedStars.Length; ++i)
 		{
