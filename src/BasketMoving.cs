@@ -24,13 +24,13 @@ public class BasketMoving : BasketSpecial
         _distance = _distanceRange.Value;
         _speed = _speedRange.Value;
         _dotsRenderer = _myObject.GetComponent<SpriteRenderer>();
-        _dotsRenderer.size = (int)_direction == 0 ? new Vector2(_distance, _dotsRenderer.size.y) : new Vector2(_dotsRenderer.size.y, _distance);
+        _dotsRenderer.size = _direction == BasketMovingDirection.horizontal ? new Vector2(_distance, _dotsRenderer.size.y) : new Vector2(_dotsRenderer.size.y, _distance);
     }
 
     void Update()
     {
         // The offset spans ±distance/2 around the start position.
-        transform.position = _startPosition + _distance*Mathf.Sin(_time*_speed)/2 * ((int)_direction == 0 ? Vector3.right : Vector3.up);
+        transform.position = _startPosition + _distance*Mathf.Sin(_time*_speed)/2 * (_direction == BasketMovingDirection.horizontal ? Vector3.right : Vector3.up);
         _time += Time.deltaTime;
     }
    
