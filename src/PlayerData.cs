@@ -74,8 +74,7 @@ public class PlayerData : MonoBehaviour
         int[] arr = new int[count];
         for (int i = 0; i < count; i++)
         {
-            int v = ObscuredPrefs.GetInt(key + i);
-            arr[i] = v;
+            arr[i] = ObscuredPrefs.GetInt(key + i);
         }
         return arr;
     }
@@ -83,7 +82,6 @@ public class PlayerData : MonoBehaviour
     public static void DeleteArray(string key)
     {
         int count = ObscuredPrefs.GetInt(key + "count");
-        int[] arr = new int[count];
         for (int i = 0; i < count; i++)
         {
             ObscuredPrefs.DeleteKey(key + i);

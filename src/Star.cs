@@ -60,9 +60,8 @@ public class Star : MonoBehaviour
         //vertical direction
         var movementDirVer = movementDirHoriz;
         movementDirHoriz = movementDirHoriz.normalized;
-        float temp = movementDirHoriz.x;
         movementDirVer.x = -movementDirHoriz.y;
-        movementDirVer.y = temp;
+        movementDirVer.y = movementDirHoriz.x;
 
         print(destination + "..." + (movementDirHoriz * distance + movementDirVer * _amp * _yMovement.Evaluate(1) + startPos));
         

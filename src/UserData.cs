@@ -88,10 +88,9 @@ public class UserData
 
 	void PrintCache()
 	{
-		string result = string.Empty;
 		int[] cachedStars = PlayerData.GetInArray(PlayerPrefsKeys.StarsOperation);
 		int[] cachedSkins = PlayerData.GetInArray(PlayerPrefsKeys.BallUnlockOperation);
-		result = "stars: ";
+		string result = "stars: ";
 		for (int i = 0; i < cachedStars.Length; ++i)
 		{
 			result += cachedStars[i].ToString() + ", ";
