@@ -67,7 +67,7 @@ public class PlayerData : MonoBehaviour
     /// Returns an empty array when the list has never been written, since the count then reads as
     /// 0.
     /// </summary>
-    public static int[] GetInArray(string key)
+    public static int[] GetIntArray(string key)
     {
 
         int count = ObscuredPrefs.GetInt(key + "count");

@@ -53,8 +53,8 @@ public class UserData
 	/// </summary>
 	public bool UpdateFromCache()
 	{
-		int[] cachedStars = PlayerData.GetInArray(PlayerPrefsKeys.StarsOperation);
-		int[] cachedSkins = PlayerData.GetInArray(PlayerPrefsKeys.BallUnlockOperation);
+		int[] cachedStars = PlayerData.GetIntArray(PlayerPrefsKeys.StarsOperation);
+		int[] cachedSkins = PlayerData.GetIntArray(PlayerPrefsKeys.BallUnlockOperation);
 		for (int i = 0; i < cachedStars.Length; ++i)
 		{
 			Stars += cachedStars[i];
@@ -88,8 +88,8 @@ public class UserData
 
 	void PrintCache()
 	{
-		int[] cachedStars = PlayerData.GetInArray(PlayerPrefsKeys.StarsOperation);
-		int[] cachedSkins = PlayerData.GetInArray(PlayerPrefsKeys.BallUnlockOperation);
+		int[] cachedStars = PlayerData.GetIntArray(PlayerPrefsKeys.StarsOperation);
+		int[] cachedSkins = PlayerData.GetIntArray(PlayerPrefsKeys.BallUnlockOperation);
 		string result = "stars: ";
 		for (int i = 0; i < cachedStars.Length; ++i)
 		{

@@ -238,13 +238,13 @@ public class JobTests : GameTest
         Directory.CreateDirectory(cloud);
         Start();
         Run("click OpenStarShop", "click WatchAd", "wait 0.1");
-        Assert.Equal(new[] { 25 }, PlayerData.GetInArray("stars"));
+        Assert.Equal(new[] { 25 }, PlayerData.GetIntArray("stars"));
         Directory.Delete(cloud);
         File.Move(cloud + ".away", cloud);
         Start();
         Run("wait 0.1");
         Assert.Equal(50, CloudData("device-1").Stars);
-        Assert.Empty(PlayerData.GetInArray("stars"));
+        Assert.Empty(PlayerData.GetIntArray("stars"));
     }
 
     [Fact]

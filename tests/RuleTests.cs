@@ -85,8 +85,8 @@ public class RuleTests : GameTest
         new BallSkinCustomizer.PlayerPrefsBoolArray("is_unlocked_array")[2] = true;
         data.CacheChanges();
         data.CacheChanges();
-        Assert.Equal(new[] { 12 }, PlayerData.GetInArray("stars"));
-        Assert.Equal(new[] { 2 }, PlayerData.GetInArray("unlock_ball"));
+        Assert.Equal(new[] { 12 }, PlayerData.GetIntArray("stars"));
+        Assert.Equal(new[] { 2 }, PlayerData.GetIntArray("unlock_ball"));
         var cloud = new UserData { Stars = 5, Balls = new List<int> { 0 } };
         Assert.True(cloud.UpdateFromCache());
         Assert.Equal(17, cloud.Stars);
@@ -94,8 +94,8 @@ public class RuleTests : GameTest
         cloud.DeleteCache();
         Assert.False(cloud.UpdateFromCache());
         data.CacheAll();
-        Assert.Equal(new[] { 12 }, PlayerData.GetInArray("stars"));
-        Assert.Equal(new[] { 0, 2 }, PlayerData.GetInArray("unlock_ball"));
+        Assert.Equal(new[] { 12 }, PlayerData.GetIntArray("stars"));
+        Assert.Equal(new[] { 0, 2 }, PlayerData.GetIntArray("unlock_ball"));
     }
 
     [Fact]
